@@ -221,7 +221,7 @@ namespace WPFprototype
             int port = 3037;
 
             // Resolve DNS to get IP address
-            IPHostEntry ipHostInfo = await Dns.GetHostEntryAsync("10.146.4.49");
+            IPHostEntry ipHostInfo = await Dns.GetHostEntryAsync(Environment.GetEnvironmentVariable("FILE_SERVER") ?? "10.146.4.49");
 
             IPAddress ipAddress = ipHostInfo.AddressList[1];
             IPEndPoint localEndPoint = new IPEndPoint(ipAddress, port);
