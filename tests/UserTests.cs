@@ -1,5 +1,4 @@
 using System;
-using WPFprototype;
 using Xunit;
 
 namespace WPFprototype.Tests
