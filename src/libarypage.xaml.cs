@@ -41,6 +41,11 @@ namespace WPFprototype
             User.cmd.Parameters.Clear();
             User.cmd.Parameters.AddWithValue("@idusers", User.CurrentUser.ID);
             User.cmd.CommandText = "SELECT COUNT(*) FROM db_lantevia.products INNER JOIN db_lantevia.orders ON db_lantevia.products.idproducts = db_lantevia.orders.idproducts WHERE idusers = @idusers";
+            if (typeSelect.SelectedIndex > 0)
+            {
+                User.cmd.Parameters.AddWithValue("@type", typeSelect.SelectedIndex);
+                User.cmd.CommandText = "SELECT COUNT(*) FROM db_lantevia.products INNER JOIN db_lantevia.orders ON db_lantevia.products.idproducts = db_lantevia.orders.idproducts WHERE (productType = @type) AND (idusers = @idusers)";
+            }
             numRows = Convert.ToInt32(User.cmd.ExecuteScalar());
 
             User.cmd.CommandText = "SELECT * FROM db_lantevia.products INNER JOIN db_lantevia.orders USING (idproducts) WHERE idusers = @idusers ORDER BY productName LIMIT @start,@amount";
@@ -223,7 +228,7 @@ namespace WPFprototype
             // Resolve DNS to get IP address
             IPHostEntry ipHostInfo = await Dns.GetHostEntryAsync(Environment.GetEnvironmentVariable("FILE_SERVER") ?? "10.146.4.49");
 
-            IPAddress ipAddress = ipHostInfo.AddressList[1];
+            IPAddress ipAddress = ipHostInfo.AddressList[Math.Min(1, ipHostInfo.AddressList.Length - 1)];
             IPEndPoint localEndPoint = new IPEndPoint(ipAddress, port);
 
             // Create a Socket

@@ -35,6 +35,12 @@ namespace WPFprototype
             pageLast.IsEnabled = false;
 
             User.cmd.CommandText = "SELECT COUNT(*) FROM db_lantevia.products";
+            if (typeSelect.SelectedIndex > 0)
+            {
+                User.cmd.Parameters.Clear();
+                User.cmd.Parameters.AddWithValue("@type", typeSelect.SelectedIndex);
+                User.cmd.CommandText = "SELECT COUNT(*) FROM db_lantevia.products WHERE productType = @type";
+            }
             numRows = Convert.ToInt32(User.cmd.ExecuteScalar());
 
             string orderBy = "productName";
