@@ -20,7 +20,7 @@ namespace WPFprototype{
 
 
 
-        //This fixes the window so it cant blocmart on top of the bottom task bar and is the correct custom size on all devices.
+        //This fixes the window so it cant go on top of the bottom task bar and is the correct custom size on all devices.
         protected override void OnSourceInitialized(EventArgs e)
         {
             base.OnSourceInitialized(e);
@@ -85,14 +85,14 @@ namespace WPFprototype{
                 return;
             }
 
-            var windowOpenStoryaboard = FindResource("WindowOpenAnimation") as Storyboard;
+            var windowOpenStoryboard = FindResource("WindowOpenAnimation") as Storyboard;
 
-            if (windowOpenStoryaboard == null)
+            if (windowOpenStoryboard == null)
             {
                 return; // Animation failed to load
             }
 
-            windowOpenStoryaboard.Begin(this);
+            windowOpenStoryboard.Begin(this);
         }
 
         /// <summary>
