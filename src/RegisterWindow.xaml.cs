@@ -32,9 +32,9 @@ public partial class RegisterWindow
         if (!AllowsTransparency)
             return;
 
-        if (FindResource("WindowOpenAnimation") is not Storyboard switchAnimation)
+        if (FindResource("WindowOpenAnimation") is not Storyboard openAnimation)
             return;
-        switchAnimation.Begin(this);
+        openAnimation.Begin(this);
     }
 
     private void OnWindowClosing(object sender, CancelEventArgs e)
@@ -45,10 +45,10 @@ public partial class RegisterWindow
         if (!_isClosingAnimationCompleted)
             e.Cancel = true;
 
-        if (FindResource("WindowCloseAnimation") is not Storyboard switchAnimation)
+        if (FindResource("WindowCloseAnimation") is not Storyboard closeAnimation)
             return;
-        switchAnimation.Completed += OnWindowCloseAnimationCompleted;
-        switchAnimation.Begin(this);
+        closeAnimation.Completed += OnWindowCloseAnimationCompleted;
+        closeAnimation.Begin(this);
     }
 
     private void OnWindowCloseAnimationCompleted(object? sender, EventArgs e)

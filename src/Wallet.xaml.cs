@@ -23,9 +23,9 @@ public partial class Wallet
         if (!AllowsTransparency)
             return;
 
-        if (FindResource("WindowOpenAnimation") is not Storyboard switchAnimation)
+        if (FindResource("WindowOpenAnimation") is not Storyboard openAnimation)
             return;
-        switchAnimation.Begin(this);
+        openAnimation.Begin(this);
     }
 
     private void OnWindowClosing(object sender, CancelEventArgs e)
@@ -36,10 +36,10 @@ public partial class Wallet
         if (!_isClosingAnimationCompleted)
             e.Cancel = true;
 
-        if (FindResource("WindowCloseAnimation") is not Storyboard switchAnimation)
+        if (FindResource("WindowCloseAnimation") is not Storyboard closeAnimation)
             return;
-        switchAnimation.Completed += OnWindowCloseAnimationCompleted;
-        switchAnimation.Begin(this);
+        closeAnimation.Completed += OnWindowCloseAnimationCompleted;
+        closeAnimation.Begin(this);
     }
 
     private void OnWindowCloseAnimationCompleted(object? sender, EventArgs e)
