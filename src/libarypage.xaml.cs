@@ -129,8 +129,7 @@ namespace WPFprototype
 
         private void GetColors()
         {
-            DateTime rightnow = DateTime.Now;
-            int time = int.Parse(rightnow.ToString("HH"));
+            int time = int.Parse(DateTime.Now.ToString("HH"));
 
             if (time >= 9 && time < 15)     //Day mode
             {
@@ -229,13 +228,13 @@ namespace WPFprototype
             IPHostEntry ipHostInfo = await Dns.GetHostEntryAsync(Environment.GetEnvironmentVariable("FILE_SERVER") ?? "10.146.4.49");
 
             IPAddress ipAddress = ipHostInfo.AddressList[Math.Min(1, ipHostInfo.AddressList.Length - 1)];
-            IPEndPoint localEndPoint = new IPEndPoint(ipAddress, port);
+            IPEndPoint serverEndPoint = new IPEndPoint(ipAddress, port);
 
             // Create a Socket
-            using Socket serverSocket = new Socket(localEndPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+            using Socket serverSocket = new Socket(serverEndPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
 
             // Connect the socket to the server
-            await serverSocket.ConnectAsync(localEndPoint);
+            await serverSocket.ConnectAsync(serverEndPoint);
 
             // Send the file request
             int[] file = new int[2] { userId, productId };
@@ -259,13 +258,10 @@ namespace WPFprototype
             using NetworkStream serverStream = client.GetStream();
 
             // Read the data from the server and save to file
-            byte[] fileData;
-
             using (MemoryStream ms = new MemoryStream())
             {
                 serverStream.CopyTo(ms);
-                fileData = ms.ToArray();
-                File.WriteAllBytes(path: downloadPath, bytes: fileData);
+                File.WriteAllBytes(path: downloadPath, bytes: ms.ToArray());
             }
 
             CustomMessageBox.Show("Tiedosto ladattu", "Tiedosto ladattu kohteeseen: " + downloadPath, CustomMessageBox.MessageBoxType.Information);
