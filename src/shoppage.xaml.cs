@@ -241,8 +241,7 @@ namespace WPFprototype
 
         private void searchBtnClick(object sender, RoutedEventArgs e)
         {
-            string query = searchBox.Text;
-            query = "%" + query + "%";
+            string query = "%" + searchBox.Text + "%";
             
             storeProducts.Clear();
 
