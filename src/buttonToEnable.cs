@@ -29,9 +29,9 @@ namespace WPFprototype
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            double values = System.Convert.ToDouble(value);
-            double wantedValue = System.Convert.ToDouble(parameter);
-            return values - wantedValue;
+            double number = System.Convert.ToDouble(value);
+            double subtrahend = System.Convert.ToDouble(parameter);
+            return number - subtrahend;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
